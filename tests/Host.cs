@@ -144,7 +144,7 @@ namespace WebInVegas.Tests
     sealed class Server : IDisposable
     {
         private readonly HttpListener _listener = new HttpListener();
-        public readonly Dictionary<string, int> Hits = new Dictionary<string, int>();
+        private readonly Dictionary<string, int> _hits = new Dictionary<string, int>();
         public readonly string Root;
 
         public Server()
@@ -172,7 +172,7 @@ namespace WebInVegas.Tests
 
         public int HitsOf(string path)
         {
-            lock (Hits) return Hits.TryGetValue("/" + path, out int n) ? n : 0;
+            lock (_hits) return _hits.TryGetValue("/" + path, out int n) ? n : 0;
         }
 
         private void Serve(IAsyncResult result)
@@ -182,7 +182,7 @@ namespace WebInVegas.Tests
             catch (Exception) { return; }
             _listener.BeginGetContext(Serve, null);
             string path = context.Request.Url.AbsolutePath;
-            lock (Hits) Hits[path] = (Hits.TryGetValue(path, out int n) ? n : 0) + 1;
+            lock (_hits) _hits[path] = (_hits.TryGetValue(path, out int n) ? n : 0) + 1;
             HttpListenerResponse response = context.Response;
             // No connection outlives this server, for the next test's server may get its port.
             response.KeepAlive = false;
