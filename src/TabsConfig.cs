@@ -54,10 +54,10 @@ namespace WebInVegas
         }
 
         /// <summary>
-        /// Creates the folder on first save. Failures are swallowed, so the caller is never told
-        /// whether anything was written.
+        /// Creates the folder on first save. Returns false when the file could not be written, so
+        /// the caller can tell the user.
         /// </summary>
-        public void Save()
+        public bool Save()
         {
             try
             {
@@ -73,10 +73,12 @@ namespace WebInVegas
                 {
                     serializer.Serialize(writer, this);
                 }
+                return true;
             }
             catch (Exception)
             {
-                // Silently ignore save errors to prevent plugin crash
+                // Not rethrown, to prevent plugin crash; the caller reports the failure
+                return false;
             }
         }
 

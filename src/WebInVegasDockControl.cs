@@ -135,6 +135,11 @@ namespace WebInVegas
             // Only the tab bar is cleared here; labels or views already in the content panel stay
             // there, hidden at the next selection.
             _tabsFlowPanel.Controls.Clear();
+            foreach (Button oldBtn in _tabButtons)
+            {
+                oldBtn.Font.Dispose();
+                oldBtn.Dispose();
+            }
             _tabButtons.Clear();
             _activeButton = null;
 
@@ -279,6 +284,9 @@ namespace WebInVegas
             }
             catch (Exception ex)
             {
+                // A browser disposed by a reload while it was starting belongs to no tab now
+                if (webView.IsDisposed) return;
+
                 Label errLabel = new Label
                 {
                     Text = "Error loading browser engine:\n" + ex.Message + "\n\nMake sure Microsoft Edge WebView2 Runtime is installed.",
@@ -353,7 +361,13 @@ namespace WebInVegas
                 {
                     // Save and reload config
                     _config.Tabs = settingsForm.GetConfiguredTabs();
-                    _config.Save();
+                    // On failure the tab bar stays as saved, and the edits stay in _config for
+                    // the next Settings
+                    if (!_config.Save())
+                    {
+                        MessageBox.Show("Could not save the tab settings, so the tabs were not changed.", "Save Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        return;
+                    }
 
                     // Refresh tabs!
                     LoadTabsConfiguration();
