@@ -10,7 +10,7 @@ namespace WebInVegas
     public class WebInVegasExtensionModule : ICustomCommandModule
     {
         private Vegas _vegas = null;
-        private readonly CustomCommand _ccm = new CustomCommand(
+        private readonly CustomCommand _customCommand = new CustomCommand(
             CommandCategory.Panels, "Web In VEGAS");
 
         public void InitializeModule(Vegas vegasInstance)
@@ -18,14 +18,14 @@ namespace WebInVegas
             _vegas = vegasInstance;
 
             // Set menu visual details
-            _ccm.MenuItemName = "Web In VEGAS";
-            _ccm.DisplayName = "Web In VEGAS";
+            _customCommand.MenuItemName = "Web In VEGAS";
+            _customCommand.DisplayName = "Web In VEGAS";
 
             // Set the menu icon
             try
             {
                 string asmPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
-                _ccm.IconFile = System.IO.Path.Combine(asmPath, "WebInVegas.png");
+                _customCommand.IconFile = System.IO.Path.Combine(asmPath, "WebInVegas.png");
             }
             catch
             {
@@ -36,15 +36,15 @@ namespace WebInVegas
         public ICollection GetCustomCommands()
         {
             // Register popup and invocation handlers
-            _ccm.MenuPopup += HandleMenuPopup;
-            _ccm.Invoked += HandleInvoked;
-            return new CustomCommand[] { _ccm };
+            _customCommand.MenuPopup += HandleMenuPopup;
+            _customCommand.Invoked += HandleInvoked;
+            return new CustomCommand[] { _customCommand };
         }
 
         private void HandleMenuPopup(object sender, EventArgs args)
         {
             // Mark checked if dock is open
-            _ccm.Checked = _vegas.FindDockView("WebInVegasDock");
+            _customCommand.Checked = _vegas.FindDockView("WebInVegasDock");
         }
 
         private void HandleInvoked(object sender, EventArgs args)
@@ -57,7 +57,7 @@ namespace WebInVegas
                 WebInVegasDockControl dockControl = new WebInVegasDockControl(_vegas);
                 // Linking the command and persisting window state lets VEGAS restore the panel and
                 // its position on the next start.
-                dockControl.AutoLoadCommand = _ccm;
+                dockControl.AutoLoadCommand = _customCommand;
                 dockControl.PersistDockWindowState = true;
                 _vegas.LoadDockView(dockControl);
             }
