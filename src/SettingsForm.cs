@@ -348,8 +348,7 @@ namespace WebInVegas
             // An empty list is allowed after confirmation, and the caller receives zero tabs.
             if (_tempTabs.Count == 0)
             {
-                var r = MessageBox.Show("No tabs configured. Closing will remove all tabs. Continue?", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
-                if (r == DialogResult.No)
+                if (MessageBox.Show("No tabs configured. Closing will remove all tabs. Continue?", "Warning", MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.No)
                     return;
             }
 

@@ -280,7 +280,7 @@ namespace WebInVegas
                 webView.CoreWebView2.DownloadStarting += CoreWebView2_DownloadStarting;
 
                 // Navigate
-                webView.Source = new System.Uri(url);
+                webView.Source = new Uri(url);
             }
             catch (Exception ex)
             {
@@ -310,11 +310,10 @@ namespace WebInVegas
             // state to reach Completed; cancelled or interrupted downloads are ignored.
             op.StateChanged += (s, args) =>
             {
-                CoreWebView2DownloadOperation downloadOp = (CoreWebView2DownloadOperation)s;
-                if (downloadOp.State == CoreWebView2DownloadState.Completed)
+                if (op.State == CoreWebView2DownloadState.Completed)
                 {
                     // Download is finished, ask to import to VEGAS
-                    string filePath = downloadOp.ResultFilePath;
+                    string filePath = op.ResultFilePath;
                     // StateChanged may be raised outside the UI flow, so the dialog and media pool
                     // call are marshalled onto the control's thread.
                     BeginInvoke(new Action(() =>
