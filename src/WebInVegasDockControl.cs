@@ -71,7 +71,7 @@ namespace WebInVegas
             rootLayout.RowStyles.Add(new RowStyle(SizeType.Percent, 100f));
             this.Controls.Add(rootLayout);
 
-            // Top Bar Panel (clean flat style)
+            // Top bar panel
             _topBarPanel = new Panel
             {
                 Dock = DockStyle.Fill,
@@ -99,7 +99,7 @@ namespace WebInVegas
             // edge first and the tab panel fills what is left.
             _topBarPanel.Controls.Add(_settingsButton);
 
-            // Tabs container (clean, stretches from left to settings)
+            // Tabs container, stretching from the left edge to the settings button
             _tabsFlowPanel = new FlowLayoutPanel
             {
                 Dock = DockStyle.Fill,
@@ -110,7 +110,7 @@ namespace WebInVegas
             };
             _topBarPanel.Controls.Add(_tabsFlowPanel);
 
-            // Content Panel (no rounded corners, no borders, no shadow)
+            // Content panel
             _contentPanel = new Panel
             {
                 Dock = DockStyle.Fill,
@@ -161,7 +161,7 @@ namespace WebInVegas
                 return;
             }
 
-            // Build clean text tab buttons
+            // Build one text button per tab
             foreach (TabItem tab in _config.Tabs)
             {
                 // The URL is kept in Tag so selection can rebuild the view key from the button
@@ -276,7 +276,7 @@ namespace WebInVegas
                 // attached afterwards.
                 await webView.EnsureCoreWebView2Async(env);
 
-                // Register download handler to prompt user pop up!
+                // Register the download handler that prompts for import
                 webView.CoreWebView2.DownloadStarting += CoreWebView2_DownloadStarting;
 
                 // Navigate
@@ -368,7 +368,7 @@ namespace WebInVegas
                         return;
                     }
 
-                    // Refresh tabs!
+                    // Rebuild the tab bar from the saved list
                     LoadTabsConfiguration();
                 }
             }
